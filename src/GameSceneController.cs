@@ -156,7 +156,7 @@ public class GameSceneController : SceneController
     private void OnRoundEnd()
     {
         // After the last round the game ends; otherwise the next round begins.
-        GameEventManager.TriggerEvent(currentRound == GameConsts.roundsCount ? GameEvent.PlayerWon : GameEvent.RoundStart);
+        GameEventManager.TriggerEvent(currentRound == GameConsts.roundsCount ? GameEvent.EndOfRounds : GameEvent.RoundStart);
     }
 
     #endregion Events

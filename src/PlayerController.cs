@@ -549,6 +549,7 @@ public class PlayerController : MonoBehaviour
     private void OnEventPlayerGetHeadHit()
     {
         hit = true;
+        StartCoroutine(GetHit());
 
         GetComponent<AudioSource>().PlayOneShot(hitHeadSound);
         // The index is always within 0 to Length-1; an empty array would throw here.
