@@ -137,15 +137,6 @@ public class PlayerController : MonoBehaviour
 
         if (!robot)
         {
-            if (playerOne)
-            {
-                HandleKeybordForPunchPlayerOne();
-            }
-            else
-            {
-                HandleKeybordForPunchPlayerTwo();
-            }
-
             HandleKeybordForMove();
         }
 
@@ -173,6 +164,24 @@ public class PlayerController : MonoBehaviour
                 rb.velocity = Vector2.zero;
                 idle = false;
             }
+        }
+    }
+
+    /// <summary>
+    /// A key is down only in the frame it was pressed, and a frame may have no FixedUpdate, so the
+    /// punch keys are read here.
+    /// </summary>
+    private void Update()
+    {
+        if (!fight || won || robot) return;
+
+        if (playerOne)
+        {
+            HandleKeybordForPunchPlayerOne();
+        }
+        else
+        {
+            HandleKeybordForPunchPlayerTwo();
         }
     }
 

@@ -56,8 +56,11 @@ public class JobTests
             var moved = fighter.position - before;
             Assert.True(moved.x * x + moved.y * y > 0.1f, key + " moves");
         }
-        Hold(KeyCode.RightControl, 0.3f, () => Reach(two) > 0.3f);
-        Assert.True(Reach(two) > 0.3f);
+        // A tap is down for one frame, and of two frames in a row one has no physics step.
+        Hold(KeyCode.LeftControl, 0);
+        Hold(KeyCode.RightControl, 0);
+        Engine.Run(0.3f, () => Reach(one) > 0.3f && Reach(two) > 0.3f);
+        Assert.True(Reach(one) > 0.3f && Reach(two) > 0.3f);
         Engine.Run(0.6f);
 
         Hold(KeyCode.D, 2, () => two.position.x - one.position.x < 1.25f);
