@@ -21,7 +21,8 @@ public class PlayersHitsController : MonoBehaviour
 
     void OnEnable()
     {
-        // Clears result icons left from a previous match.
+        // Clears round wins and result icons left from a previous match.
+        playerOneRoundWins = playerTwoRoundWins = 0;
         foreach (Transform t in playerOneResults.transform)
         {
             Destroy(t.gameObject);

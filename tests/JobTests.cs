@@ -74,6 +74,14 @@ public class JobTests
         Assert.Equal(1, Icons("PlayerOneResults", "WinIcon"));
         Assert.True(goldBelt.activeSelf && !two.gameObject.activeSelf);
         Assert.Equal(new Vector2(0, -3.3f), (Vector2)one.position);
+
+        // A second match, after the counter is disabled and enabled, starts from no round wins.
+        var hits = GameObject.Find("PlayersHits");
+        hits.SetActive(false);
+        hits.SetActive(true);
+        GameEventManager.TriggerEvent(GameEvent.FightStart);
+        GameEventManager.TriggerEvent(GameEvent.RoundEnd);
+        Assert.True(GameObject.Find("NoWinner").activeSelf);
     }
 
     [Fact]
