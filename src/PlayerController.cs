@@ -400,9 +400,8 @@ public class PlayerController : MonoBehaviour
 
             RobotPunch();
 
-            // Uses the opponent's world position as a direction from the origin, not from this
-            // fighter.
-            InternalMove(otherPlayer.position.normalized);
+            // Steps toward the opponent.
+            InternalMove((otherPlayer.position - transform.position).normalized);
 
             RobotPunch();
 
