@@ -45,10 +45,6 @@ public class PlayerController : MonoBehaviour
 
     private void OnEnable()
     {
-        RuntimePlatform rplatform = Application.platform;
-        bool mobilePlatform = rplatform == RuntimePlatform.IPhonePlayer || rplatform == RuntimePlatform.Android ||
-                              Application.isEditor;
-
         BaseEventManager<GameEvent>.StartListening(GameEvent.FightStart, OnEventFightStart);
         BaseEventManager<GameEvent>.StartListening(GameEvent.RoundEnd, OnEventRoundEnd);
 
