@@ -149,8 +149,7 @@ public class PlayerController : MonoBehaviour
         // step, so a velocity set elsewhere is not overwritten each step.
         if (moveDirection != Vector2.zero)
         {
-            Vector2 v = moveDirection * speed;
-            rb.velocity = v;
+            rb.velocity = moveDirection * speed;
             idle = true;
         }
         else
@@ -245,7 +244,7 @@ public class PlayerController : MonoBehaviour
 
         // Collider targets are recomputed only when the sprite actually changes, which also starts
         // a new interpolation.
-        if (spriteRenderer.sprite != (allFrames[transitionFrame]))
+        if (spriteRenderer.sprite != allFrames[transitionFrame])
         {
             spriteRenderer.sprite = allFrames[transitionFrame];
 
@@ -557,13 +556,13 @@ public class PlayerController : MonoBehaviour
 
         GetComponent<AudioSource>().PlayOneShot(hitHeadSound);
         // The index is always within 0 to Length-1; an empty array would throw here.
-        int idx = (Random.Range(0, groanSounds.Length * 5)) % groanSounds.Length;
+        int idx = Random.Range(0, groanSounds.Length * 5) % groanSounds.Length;
         GetComponent<AudioSource>().PlayOneShot(groanSounds[idx]);
     }
 
     private void OnEventPlayerGetBodyHit()
     {
-        int idx = (Random.Range(0, hitBodySounds.Length * 5)) % hitBodySounds.Length;
+        int idx = Random.Range(0, hitBodySounds.Length * 5) % hitBodySounds.Length;
         GetComponent<AudioSource>().PlayOneShot(hitBodySounds[idx]);
 
     }
